@@ -7,17 +7,18 @@ namespace System.Web.Configuration
     using System.Configuration;
     using System.IO;
 
+    /// <summary>
+    /// Maps a virtual path to a folder and its config file name; isAppRoot is taken and not needed here.
+    /// </summary>
     public class VirtualDirectoryMapping
     {
         public VirtualDirectoryMapping(string physicalDirectory, bool isAppRoot, string configFileBaseName)
         {
             PhysicalDirectory = physicalDirectory;
-            IsAppRoot = isAppRoot;
             ConfigFileBaseName = configFileBaseName;
         }
 
         public string PhysicalDirectory { get; private set; }
-        public bool IsAppRoot { get; private set; }
         public string ConfigFileBaseName { get; private set; }
     }
 
