@@ -115,10 +115,13 @@ public class ConfigEncryptionTests : IDisposable
         Assert.Equal("site", StartParameters.Instance.GetParameter("-p"));
         Assert.Equal(new[] { "a", "b" }, esp.Sections);
 
-        StartParameters query = StartParameters.CreateFromQuery<StartParameters>("?a=1&b=2");
+        StartParameters query = StartParameters.CreateFromQuery<StartParameters>("?a=1&e&b=2&d");
         Assert.Same(query, StartParameters.Instance);
         Assert.Equal("1", StartParameters.Instance.GetParameter("a"));
         Assert.Equal("2", StartParameters.Instance.GetParameter("b"));
+        // Bare flags are kept with a null value, as in the args form.
+        Assert.Null(StartParameters.Instance.GetParameter("e"));
+        Assert.Null(StartParameters.Instance.GetParameter("d"));
     }
 
     [Fact]

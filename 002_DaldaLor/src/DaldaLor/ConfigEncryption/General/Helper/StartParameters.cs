@@ -26,7 +26,11 @@ namespace DaldaLor.ConfigEncryption.General.Helper
 
             NameValueCollection nvc = HttpUtility.ParseQueryString(query);
             foreach (string key in nvc.AllKeys)
-                sps.Add(key, nvc[key]);
+                if (key == null) // bare flags, stored with a null value as in CreateFromArgs
+                    foreach (string flag in nvc.GetValues(key))
+                        sps.Add(flag, null);
+                else
+                    sps.Add(key, nvc[key]);
 
             return sps;
         }
