@@ -40,12 +40,12 @@ namespace Hardcodet.Commons
             var body = (MemberExpression)expression.Body;
             // The member name becomes the exception's parameter name, so renaming the argument
             // keeps the message in step.
-            var agrumentName = body.Member.Name;
+            var argumentName = body.Member.Name;
             // Compiling the expression on every call is costly compared with the two-argument
             // overload.
             var func = expression.Compile();
 
-            ArgumentNotNull(func(), agrumentName);
+            ArgumentNotNull(func(), argumentName);
         }
     }
 }
