@@ -36,7 +36,7 @@ namespace DaldaLor.ConfigEncryption.BaseDeployer.Encryption
             }
         }
 
-        private void GuardConfigaration(Configuration configuration)
+        private void GuardConfiguration(Configuration configuration)
         {
             if (configuration == null)
             {
@@ -82,7 +82,7 @@ namespace DaldaLor.ConfigEncryption.BaseDeployer.Encryption
             bool isEncrypt = !string.IsNullOrEmpty(protectionProvider);
 
             Configuration config = GetConfiguration();
-            GuardConfigaration(config);
+            GuardConfiguration(config);
 
             // These are rebuilt on every run because the move-back step looks paths up by section
             // name.
