@@ -219,11 +219,11 @@ namespace DaldaLor.ConfigEncryption.BaseDeployer.Encryption
 
         private void ClearXmlNS(XElement xElement)
         {
-            foreach (var datum in xElement.DescendantsAndSelf())
+            foreach (var element in xElement.DescendantsAndSelf())
             {
-                if (datum.Name.Namespace != XNamespace.None)
+                if (element.Name.Namespace != XNamespace.None)
                 {
-                    datum.Name = XNamespace.None.GetName(datum.Name.LocalName);
+                    element.Name = XNamespace.None.GetName(element.Name.LocalName);
                 }
             }
         }
